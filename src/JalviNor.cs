@@ -326,9 +326,9 @@ namespace QualeNia
         #region "WEB SERVICES"
 
         /// <summary>
-        /// Returns the server's login code. If the connection is lost or times out, it returns 0
-        /// with the exception text instead of throwing, and p_data_out is set to the number 0, not
-        /// an array.
+        /// Returns the server's login code. If the connection is lost or times out, it returns 1
+        /// (a failed login) with the exception text instead of throwing, and p_data_out is set to
+        /// the number 0, not an array.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -350,16 +350,16 @@ namespace QualeNia
             catch (CommunicationException Exception)
             {
                 // This also happens while logging in again inside InicializaServer, so a dropped
-                // connection during reconnect never counts as a failed login (result 1).
+                // connection during reconnect counts as a failed login (result 1) there too.
                 p_data_out = 0;
                 p_txtError = Exception.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException Exception)
             {
                 p_data_out = 0;
                 p_txtError = Exception.Message;
-                return 0;
+                return 1;
             }
             catch (Exception Exception)
             {

@@ -164,12 +164,32 @@ namespace QualeNia.Tests
         }
 
         [Fact]
-        public void ProgramLoginAfterTheServerHasGoneReturnsZeroWithTheErrorText()
+        public void ProgramLoginAfterTheServerHasGoneReturnsOneWithTheErrorText()
         {
             host.Abort();
-            Assert.Equal(0, server.ProgramLogin(new object[] { "ana", "secret" }, out object dataOut, out string error));
+            Assert.Equal(1, server.ProgramLogin(new object[] { "ana", "secret" }, out object dataOut, out string error));
             Assert.Equal(0, dataOut);
             Assert.False(string.IsNullOrEmpty(error));
+        }
+
+        /// <summary>Logs in as the stand-in does, then drops the connection before replying.</summary>
+        public class LosesTheLoginReply : JalviNorService, ServiceReference.IJalviNorWCF
+        {
+            int ServiceReference.IJalviNorWCF.ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
+            {
+                int result = ProgramLogin(pDataIN, out pDataOUT, out pStError);
+                OperationContext.Current.Channel.Abort();
+                return result;
+            }
+        }
+
+        [Fact]
+        public void AReloginWhoseReplyIsLostIsACOMException()
+        {
+            host.Abort();
+            host = JalviNorService.Start(port, typeof(LosesTheLoginReply));
+            object parameters = 1, ownerData = null;
+            Assert.Throws<COMException>(() => server.AS_GetRecords("dsp", -1, out _, 0, "q", ref parameters, ref ownerData));
         }
 
         [Fact]

@@ -17,10 +17,13 @@ namespace AppServer
 
         string user;
 
-        /// <summary>Opens the service on this machine at the address ServiceWrapper builds for the port.</summary>
-        public static ServiceHost Start(int port)
+        /// <summary>
+        /// Opens the service, or a subclass given as service, on this machine at the address
+        /// ServiceWrapper builds for the port.
+        /// </summary>
+        public static ServiceHost Start(int port, Type service = null)
         {
-            var host = new ServiceHost(typeof(JalviNorService));
+            var host = new ServiceHost(service ?? typeof(JalviNorService));
             host.AddServiceEndpoint(typeof(IJalviNorWCF), new NetTcpBinding(SecurityMode.None),
                 "net.tcp://localhost:" + port + "/" + nameof(IJalviNorWCF));
             host.Open();
