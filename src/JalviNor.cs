@@ -74,8 +74,10 @@ namespace QualeNia
         #region "WEB SERVICES APPSERVER"
 
         /// <summary>
-        /// On a lost connection or timeout, this reconnects, logs in again and retries once. A
-        /// second failure escapes the catch and is no longer wrapped as a COMException.
+        /// On a lost connection or timeout, this reconnects and logs in again, but sends the Delta
+        /// again only when the channel had already faulted, so it cannot have been sent; else the
+        /// failure reaches the caller as a COMException. A second failure escapes the catch and is
+        /// no longer wrapped as a COMException.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -93,11 +95,15 @@ namespace QualeNia
             {
                 throw new COMException(Exception.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException Exception)
             {
-                // The retry sends the same Delta again, so the server can receive one update twice
-                // if the first call reached it.
                 this.InicializaServer();
+                // Only a channel that had already faulted cannot have sent the Delta; after any
+                // other loss the server may have applied it, so it is not sent a second time.
+                if (!(Exception is CommunicationObjectFaultedException))
+                {
+                    throw new COMException(Exception.Message);
+                }
                 object objReturn = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out  ErrorCount, ref OwnerData);
                 if (objReturn == null)
                 {
@@ -105,15 +111,11 @@ namespace QualeNia
                 }
                 return objReturn;
             }
-            catch (TimeoutException)
+            catch (TimeoutException TimeOutexc)
             {
+                // The Delta may have been applied before the time ran out, so it is not sent again.
                 this.InicializaServer();
-                object objReturn = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out  ErrorCount, ref OwnerData);
-                if (objReturn == null)
-                {
-                    return System.DBNull.Value;
-                }
-                return objReturn;
+                throw new COMException(TimeOutexc.GetType().FullName + Message);
             }
             catch (Exception e)
             {

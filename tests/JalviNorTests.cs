@@ -192,6 +192,30 @@ namespace QualeNia.Tests
             Assert.Throws<COMException>(() => server.AS_GetRecords("dsp", -1, out _, 0, "q", ref parameters, ref ownerData));
         }
 
+        /// <summary>Applies each update as the stand-in does, then drops the connection before replying.</summary>
+        public class LosesTheUpdateReply : JalviNorService, ServiceReference.IJalviNorWCF
+        {
+            object ServiceReference.IJalviNorWCF.AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+            {
+                AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                OperationContext.Current.Channel.Abort();
+                return null;
+            }
+        }
+
+        [Fact]
+        public void AnUpdateWhoseReplyIsLostIsNotSentAgain()
+        {
+            host.Abort();
+            host = JalviNorService.Start(port, typeof(LosesTheUpdateReply));
+            server.Set_Appserver("localhost", port.ToString());
+            Assert.Equal(0, server.ProgramLogin(new object[] { "ana", "secret" }, out _, out _));
+            int updates = JalviNorService.Updates;
+            object ownerData = null;
+            Assert.Throws<COMException>(() => server.AS_ApplyUpdates("dsp", new byte[] { 1 }, 0, out _, ref ownerData));
+            Assert.Equal(updates + 1, JalviNorService.Updates);
+        }
+
         [Fact]
         public void DisposeClosesTheChannel()
         {

@@ -15,6 +15,9 @@ namespace AppServer
         /// <summary>Accepted logins since the process started.</summary>
         public static int Logins;
 
+        /// <summary>Updates applied since the process started.</summary>
+        public static int Updates;
+
         string user;
 
         /// <summary>
@@ -66,6 +69,7 @@ namespace AppServer
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             CheckLogin();
+            Interlocked.Increment(ref Updates);
             ErrorCount = 0;
             return null;
         }
