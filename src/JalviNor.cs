@@ -65,8 +65,12 @@ namespace QualeNia
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // A new channel replaces the old one without closing it; only Dispose closes the
-            // current channel.
+            // The channel being replaced is aborted, so reconnects leave no session open behind;
+            // Dispose releases the current channel.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<ServiceReference.IJalviNorWCF>(valueA, valueB).Channel;
         }
 
