@@ -35,10 +35,10 @@ namespace QualeNia.Tests
             host.Abort();
         }
 
-        void RestartServer()
+        void RestartServer(Type service = null)
         {
             host.Abort();
-            host = JalviNorService.Start(port);
+            host = JalviNorService.Start(port, service);
         }
 
         static string Text(object packet)
@@ -186,8 +186,7 @@ namespace QualeNia.Tests
         [Fact]
         public void AReloginWhoseReplyIsLostIsACOMException()
         {
-            host.Abort();
-            host = JalviNorService.Start(port, typeof(LosesTheLoginReply));
+            RestartServer(typeof(LosesTheLoginReply));
             object parameters = 1, ownerData = null;
             Assert.Throws<COMException>(() => server.AS_GetRecords("dsp", -1, out _, 0, "q", ref parameters, ref ownerData));
         }
@@ -206,8 +205,7 @@ namespace QualeNia.Tests
         [Fact]
         public void AnUpdateWhoseReplyIsLostIsNotSentAgain()
         {
-            host.Abort();
-            host = JalviNorService.Start(port, typeof(LosesTheUpdateReply));
+            RestartServer(typeof(LosesTheUpdateReply));
             server.Set_Appserver("localhost", port.ToString());
             Assert.Equal(0, server.ProgramLogin(new object[] { "ana", "secret" }, out _, out _));
             int updates = JalviNorService.Updates;
