@@ -14,7 +14,7 @@ namespace QualeNia
         /// <summary>
         /// Must be called first: it creates the channel that all the other methods use.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         /// <summary>
         /// A result of 1 is treated as a failed login when reconnecting.
         /// </summary>

@@ -38,8 +38,8 @@ namespace QualeNia
         /// Endpoint values from the last Set_Appserver call, reused to rebuild the channel on
         /// reconnect.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
         #endregion
         #region "METODOS"
         /// <summary>
@@ -49,7 +49,7 @@ namespace QualeNia
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // ProgramLogin also stores g_data_in again, so the stored login stays the same across
             // reconnects.
             if (ProgramLogin(g_data_in, out  g_data_out, out  g_Txterror) == 1)
@@ -61,17 +61,17 @@ namespace QualeNia
 
         #region "METODOS PUBLICOS"
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // The channel being replaced is aborted, so reconnects leave no session open behind;
             // Dispose releases the current channel.
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<ServiceReference.IJalviNorWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IJalviNorWCF>(host, port).Channel;
         }
 
         #endregion
