@@ -143,23 +143,23 @@ namespace QualeNia
             {
                 Params = String.Empty;
             }
-            object[] g_params;
+            object[] pArrayParams;
             // The DBNull check can never be true once the first test passes, so only the array
             // test decides here.
             if (Params is object[] && !(Params is DBNull))
             {
-                g_params = (object[])Params;
+                pArrayParams = (object[])Params;
             }
             else
             {
-                g_params = new object[1];
-                g_params[0] = Params;
+                pArrayParams = new object[1];
+                pArrayParams[0] = Params;
             }
             try
             {
-                object objReturn = com.AS_GetRecords(ProviderName, Count, out  RecsOut, Options, CommandText, ref  g_params, ref  OwnerData);
+                object objReturn = com.AS_GetRecords(ProviderName, Count, out  RecsOut, Options, CommandText, ref  pArrayParams, ref  OwnerData);
                 // The caller's Params is always reset to an empty string; any values the server
-                // returns in g_params are not copied back.
+                // returns in pArrayParams are not copied back.
                 Params = String.Empty;
                 return objReturn;
             }
@@ -169,16 +169,16 @@ namespace QualeNia
             }
             catch (CommunicationException)
             {
-                // Retries once with the same normalised g_params after logging in again.
+                // Retries once with the same normalised pArrayParams after logging in again.
                 this.InicializaServer();
-                object objReturn = com.AS_GetRecords(ProviderName, Count, out  RecsOut, Options, CommandText, ref  g_params, ref  OwnerData);
+                object objReturn = com.AS_GetRecords(ProviderName, Count, out  RecsOut, Options, CommandText, ref  pArrayParams, ref  OwnerData);
                 Params = String.Empty;
                 return objReturn;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                object objReturn = com.AS_GetRecords(ProviderName, Count, out  RecsOut, Options, CommandText, ref  g_params, ref  OwnerData);
+                object objReturn = com.AS_GetRecords(ProviderName, Count, out  RecsOut, Options, CommandText, ref  pArrayParams, ref  OwnerData);
                 Params = String.Empty;
                 return objReturn;
             }
@@ -194,19 +194,19 @@ namespace QualeNia
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] g_data;
+            object[] pArrayData;
             if (!(Data is DBNull))
             {
-                g_data = (object[])Data;
+                pArrayData = (object[])Data;
             }
             else
             {
-                g_data = new object[1];
-                g_data[0] = String.Empty;
+                pArrayData = new object[1];
+                pArrayData[0] = String.Empty;
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, g_data);
+                return com.AS_DataRequest(ProviderName, pArrayData);
             }
             catch (FaultException Exception)
             {
@@ -215,7 +215,7 @@ namespace QualeNia
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return com.AS_DataRequest(ProviderName, g_data);
+                return com.AS_DataRequest(ProviderName, pArrayData);
             }
             catch (TimeoutException TimeOutexc)
             {
