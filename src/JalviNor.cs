@@ -144,9 +144,7 @@ namespace QualeNia
                 Params = String.Empty;
             }
             object[] pArrayParams;
-            // The DBNull check can never be true once the first test passes, so only the array
-            // test decides here.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 pArrayParams = (object[])Params;
             }
