@@ -486,8 +486,7 @@ namespace QualeNia
             try
             {
                 object[] pArrayDataIN = (object[])pDataIN;
-                int returnValue = com.GenerarRMT(pArrayDataIN);
-                return returnValue;
+                return com.GenerarRMT(pArrayDataIN);
             }
             catch (FaultException Exception)
             {
